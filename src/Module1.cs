@@ -185,6 +185,9 @@ namespace CommissionReview
                         gold_rush = false;
                         FOB = false;
                         blueprint = false;
+                        outputStatement = "";
+                        outputStatement1 = "";
+                        outputStatement2 = "";
                         foreach (CommissionBonusResponse commbonusresponse in commresponse.Bonuses)
                         {
                             Console.WriteLine("Description: {0}", commbonusresponse.Description);
@@ -304,40 +307,47 @@ namespace CommissionReview
         private static void WriteResultsToWorkbook(string pID)
         {
             Excel.Application newExcelFile = new Excel.Application();
-            // Excel is shown while the sheet is filled in; Quit below closes it after saving.
+            // Excel is shown while the sheet is filled in; Quit below closes it after saving, or after
+            // an error while filling or saving.
             newExcelFile.Visible = true;
-            Excel.Workbook newWorkBook = newExcelFile.Workbooks.Add();
-            Excel.Worksheet worksheet = newWorkBook.Sheets[1] as Excel.Worksheet;
-
-            Excel.Range formatrange = worksheet.Columns[1] as Excel.Range;
-
-            // Write in headers
-            ((Excel.Range)worksheet.Cells[1, "A"]).Value = "Discrepancy Type";
-            ((Excel.Range)worksheet.Cells[1, "B"]).Value = "CustomerID";
-
-            int excelRow = 2;
-            // Runs through r inclusive, so the spare column at r is also written and produces an
-            // empty final row.
-            for (int i = 0; i <= r; i++)
+            try
             {
-                ((Excel.Range)worksheet.Cells[excelRow, "A"]).Value = results[0, i];
-                ((Excel.Range)worksheet.Cells[excelRow, "B"]).Value = results[1, i];
-                excelRow = excelRow + 1;
+                Excel.Workbook newWorkBook = newExcelFile.Workbooks.Add();
+                Excel.Worksheet worksheet = newWorkBook.Sheets[1] as Excel.Worksheet;
+
+                Excel.Range formatrange = worksheet.Columns[1] as Excel.Range;
+
+                // Write in headers
+                ((Excel.Range)worksheet.Cells[1, "A"]).Value = "Discrepancy Type";
+                ((Excel.Range)worksheet.Cells[1, "B"]).Value = "CustomerID";
+
+                int excelRow = 2;
+                // Runs through r inclusive, so the spare column at r is also written and produces an
+                // empty final row.
+                for (int i = 0; i <= r; i++)
+                {
+                    ((Excel.Range)worksheet.Cells[excelRow, "A"]).Value = results[0, i];
+                    ((Excel.Range)worksheet.Cells[excelRow, "B"]).Value = results[1, i];
+                    excelRow = excelRow + 1;
+                }
+
+                // With alerts off, SaveAs overwrites an existing file of the same name without
+                // prompting.
+                newExcelFile.DisplayAlerts = false;
+                string myDocPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+
+                // The file is written to the current user's desktop and named by period.
+                newWorkBook.SaveAs(myDocPath + "\\Period_" + pID + "_CommissionReview.xlsx",
+                                   Type.Missing,
+                                   Type.Missing, Type.Missing, Type.Missing, Type.Missing,
+                                   Excel.XlSaveAsAccessMode.xlNoChange,
+                                   Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
-
-            // With alerts off, SaveAs overwrites an existing file of the same name without
-            // prompting.
-            newExcelFile.DisplayAlerts = false;
-            string myDocPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-
-            // The file is written to the current user's desktop and named by period.
-            newWorkBook.SaveAs(myDocPath + "\\Period_" + pID + "_CommissionReview.xlsx",
-                               Type.Missing,
-                               Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-                               Excel.XlSaveAsAccessMode.xlNoChange,
-                               Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-            newExcelFile.Workbooks.Close();
-            newExcelFile.Quit();
+            finally
+            {
+                newExcelFile.Workbooks.Close();
+                newExcelFile.Quit();
+            }
         }
     }
 }
