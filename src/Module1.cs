@@ -315,8 +315,6 @@ namespace CommissionReview
                 Excel.Workbook newWorkBook = newExcelFile.Workbooks.Add();
                 Excel.Worksheet worksheet = newWorkBook.Sheets[1] as Excel.Worksheet;
 
-                Excel.Range formatrange = worksheet.Columns[1] as Excel.Range;
-
                 // Write in headers
                 ((Excel.Range)worksheet.Cells[1, "A"]).Value = "Discrepancy Type";
                 ((Excel.Range)worksheet.Cells[1, "B"]).Value = "CustomerID";

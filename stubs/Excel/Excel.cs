@@ -75,12 +75,9 @@ namespace Microsoft.Office.Interop.Excel
         internal Worksheet(IXLWorksheet worksheet)
         {
             Cells = new Range(worksheet.AsRange());
-            Columns = Cells;
         }
 
         public Range Cells { get; }
-
-        public Range Columns { get; }
     }
 
     public class Range
@@ -95,9 +92,6 @@ namespace Microsoft.Office.Interop.Excel
         // Cells[row, column]: the cell at that row and column letter.
         public object this[object RowIndex, object ColumnIndex] =>
             new Range(range.Cell(Convert.ToInt32(RowIndex), ColumnIndex.ToString()).AsRange());
-
-        // Columns[n]: the nth column.
-        public object this[object Index] => new Range(range.Column(Convert.ToInt32(Index)).AsRange());
 
         public object Value
         {
