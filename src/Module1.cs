@@ -131,7 +131,7 @@ namespace CommissionReview
         private static void analyzebonus(string cID, string cusType)
         {
             string bonustype;
-            string bonustypecompare;
+            int bonusCount;
             bool FOB;
             bool blueprint;
             bool gold_rush;
@@ -181,7 +181,7 @@ namespace CommissionReview
                         // Counts this period's bonuses, leaving out Fee and Weekly Tax
                         // Withholding, so the Give 50 check can tell whether anything besides
                         // itself was paid.
-                        bonustypecompare = Convert.ToString(0);
+                        bonusCount = 0;
                         gold_rush = false;
                         FOB = false;
                         blueprint = false;
@@ -229,7 +229,7 @@ namespace CommissionReview
 
                             if (bonustype != "Fee" & bonustype != "Weekly Tax Withholding")
                             {
-                                bonustypecompare = Convert.ToString(Convert.ToDouble(bonustypecompare) + 1);
+                                bonusCount = bonusCount + 1;
                             }
                         }
 
@@ -242,7 +242,7 @@ namespace CommissionReview
                         // The count includes the Give 50 bonus itself, so below 2 means it was the
                         // only qualifying bonus. For example, Give 50 plus Fee gives 1 and is
                         // flagged; Give 50 plus First Order Bonus gives 2 and is not.
-                        if (blueprint & Convert.ToDouble(bonustypecompare) < 2)
+                        if (blueprint & bonusCount < 2)
                         {
                             Console.WriteLine("Give 50 Get 50 is not valid");
                             outputStatement2 = "G50G50 Does not have 1 other Bonus";
