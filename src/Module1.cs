@@ -133,7 +133,7 @@ namespace CommissionReview
             string bonustype;
             int bonusCount;
             bool FOB;
-            bool blueprint;
+            bool give50;
             bool gold_rush;
 
             string outputStatement = "";
@@ -184,7 +184,7 @@ namespace CommissionReview
                         bonusCount = 0;
                         gold_rush = false;
                         FOB = false;
-                        blueprint = false;
+                        give50 = false;
                         outputStatement = "";
                         outputStatement1 = "";
                         outputStatement2 = "";
@@ -224,7 +224,7 @@ namespace CommissionReview
                             // Give50 Bonus with a Downline
                             if (bonustype == "Give 50 - Get 50")
                             {
-                                blueprint = true;
+                                give50 = true;
                             }
 
                             if (bonustype != "Fee" & bonustype != "Weekly Tax Withholding")
@@ -242,7 +242,7 @@ namespace CommissionReview
                         // The count includes the Give 50 bonus itself, so below 2 means it was the
                         // only qualifying bonus. For example, Give 50 plus Fee gives 1 and is
                         // flagged; Give 50 plus First Order Bonus gives 2 and is not.
-                        if (blueprint & bonusCount < 2)
+                        if (give50 & bonusCount < 2)
                         {
                             Console.WriteLine("Give 50 Get 50 is not valid");
                             outputStatement2 = "G50G50 Does not have 1 other Bonus";
