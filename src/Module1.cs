@@ -306,13 +306,13 @@ namespace CommissionReview
 
         private static void WriteResultsToWorkbook(string pID)
         {
-            Excel.Application newExcelFile = new Excel.Application();
+            Excel.Application excelApplication = new Excel.Application();
             // Excel is shown while the sheet is filled in; Quit below closes it after saving, or after
             // an error while filling or saving.
-            newExcelFile.Visible = true;
+            excelApplication.Visible = true;
             try
             {
-                Excel.Workbook newWorkBook = newExcelFile.Workbooks.Add();
+                Excel.Workbook newWorkBook = excelApplication.Workbooks.Add();
                 Excel.Worksheet worksheet = newWorkBook.Sheets[1] as Excel.Worksheet;
 
                 // Write in headers
@@ -331,11 +331,11 @@ namespace CommissionReview
 
                 // With alerts off, SaveAs overwrites an existing file of the same name without
                 // prompting.
-                newExcelFile.DisplayAlerts = false;
-                string myDocPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                excelApplication.DisplayAlerts = false;
+                string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
                 // The file is written to the current user's desktop and named by period.
-                newWorkBook.SaveAs(myDocPath + "\\Period_" + pID + "_CommissionReview.xlsx",
+                newWorkBook.SaveAs(desktopPath + "\\Period_" + pID + "_CommissionReview.xlsx",
                                    Type.Missing,
                                    Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                                    Excel.XlSaveAsAccessMode.xlNoChange,
@@ -343,8 +343,8 @@ namespace CommissionReview
             }
             finally
             {
-                newExcelFile.Workbooks.Close();
-                newExcelFile.Quit();
+                excelApplication.Workbooks.Close();
+                excelApplication.Quit();
             }
         }
     }
