@@ -196,27 +196,25 @@ namespace CommissionReview
 
                             bonustype = commbonusresponse.Description;
 
-                            // The non-short-circuit & evaluates both sides; with plain bool
-                            // comparisons this gives the same result as &&.
-                            if ((cusType == "Professional") & (bonustype == "First Order Bonus"))
+                            if ((cusType == "Professional") && (bonustype == "First Order Bonus"))
                             {
                                 Console.WriteLine("First Order Bonus Paid to Professional !");
                                 outputStatement = "First Order Bonus Paid to Professional !";
                             }
-                            if ((cusType != "Professional") & (bonustype == "Professional First Order Bonus"))
+                            if ((cusType != "Professional") && (bonustype == "Professional First Order Bonus"))
                             {
                                 Console.WriteLine("Professional First Order Bonus Paid to Non-Professional !");
                                 outputStatement = "Professional First Order Bonus Paid to Non-Professional";
                             }
 
                             // Gold Rush Bonus with no first order bonus
-                            if ((bonustype == "Gold Rush Promotion") & commbonusresponse.Amount > decimal.Zero)
+                            if ((bonustype == "Gold Rush Promotion") && commbonusresponse.Amount > decimal.Zero)
                             {
                                 gold_rush = true;
                             }
 
                             // Either first-order variant satisfies the Gold Rush requirement.
-                            if ((bonustype == "Professional First Order Bonus") | (bonustype == "First Order Bonus"))
+                            if ((bonustype == "Professional First Order Bonus") || (bonustype == "First Order Bonus"))
                             {
                                 FOB = true;
                             }
@@ -227,13 +225,13 @@ namespace CommissionReview
                                 give50 = true;
                             }
 
-                            if (bonustype != "Fee" & bonustype != "Weekly Tax Withholding")
+                            if (bonustype != "Fee" && bonustype != "Weekly Tax Withholding")
                             {
                                 bonusCount = bonusCount + 1;
                             }
                         }
 
-                        if (gold_rush & !FOB)
+                        if (gold_rush && !FOB)
                         {
                             Console.WriteLine("Gold Rush Bonus is not valid!");
                             outputStatement1 = "Gold Rush Promo Does not Have FO or PFO Bonus";
@@ -242,7 +240,7 @@ namespace CommissionReview
                         // The count includes the Give 50 bonus itself, so below 2 means it was the
                         // only qualifying bonus. For example, Give 50 plus Fee gives 1 and is
                         // flagged; Give 50 plus First Order Bonus gives 2 and is not.
-                        if (give50 & bonusCount < 2)
+                        if (give50 && bonusCount < 2)
                         {
                             Console.WriteLine("Give 50 Get 50 is not valid");
                             outputStatement2 = "G50G50 Does not have 1 other Bonus";
